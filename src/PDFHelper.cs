@@ -22,7 +22,7 @@ namespace ZBTools
     /// The converters mostly return false on failure; the merge and outline methods let exceptions
     /// through.
     /// </summary>
-    class PDFHelper
+    public class PDFHelper
     {
         /// <summary>
         /// 生成标段清单报价

@@ -10,11 +10,9 @@ using System.Windows.Forms;
 using ZBTools.Common;
 using Ionic.Zip;
 using System.Management;
-using ZBTools.API.BaseData;
 using ZBTools.Model;
 using Aspose.Words;
 using Aspose.Words.Saving;
-using Aspose.Words.Fields;
 using System.Data;
 using System.Xml.XPath;
 using System.Net;
@@ -336,7 +334,7 @@ namespace ZBTools.BLL
                 start.FileName = fileUrl;
                 start.Arguments = parameter;
                 start.WindowStyle = ProcessWindowStyle.Hidden;
-                start.WorkingDirectory = zipFile;
+                start.WorkingDirectory = sourceDir;
 
                 filp.StartInfo = start;
                 filp.Start();
@@ -686,7 +684,7 @@ namespace ZBTools.BLL
                 start.FileName = fileUrl;
                 start.Arguments = parameter;
                 start.WindowStyle = ProcessWindowStyle.Hidden;
-                start.WorkingDirectory = zipFile;
+                start.WorkingDirectory = sourceDir;
 
                 filp.StartInfo = start;
                 filp.Start();

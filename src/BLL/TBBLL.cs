@@ -4642,7 +4642,7 @@ namespace ZBTools.BLL
 
             var bsmyx = "YOUR_API_KEY";
 
-            string apiUrl = "http://203.0.113.20:9090/api/v2/business";
+            string apiUrl = ZBTools.Properties.Settings.Default.ApiBaseUrl + "/api/v2/business";
             String postDataStr = string.Format("uniscid={0}&entname={1}&zhizhao_guid=123456&apikey={2}", tyshxydm, unitName, bsmyx);
             string urlstr = HttpGet(apiUrl, postDataStr);
 
@@ -4701,7 +4701,7 @@ namespace ZBTools.BLL
         {
             var bsmyx = "YOUR_API_KEY";
 
-            string apiUrl = string.Format("http://203.0.113.20:9090/projectregservice/receive_record/v2/update?info_guid={0}&apikey={1}", guid, bsmyx);
+            string apiUrl = string.Format(ZBTools.Properties.Settings.Default.ApiBaseUrl + "/projectregservice/receive_record/v2/update?info_guid={0}&apikey={1}", guid, bsmyx);
             String postDataStr = "bid_section_code=" + bdbh + "&isflag=1";
             string urlstr = PostUrl(apiUrl, postDataStr);
 
@@ -4739,7 +4739,7 @@ namespace ZBTools.BLL
             }
 
             var bsmyx = "YOUR_API_KEY";
-            string apiUrl = "http://203.0.113.20:9090/api/v2/qualient";
+            string apiUrl = ZBTools.Properties.Settings.Default.ApiBaseUrl + "/api/v2/qualient";
             String postDataStr = string.Format("uniscid={0}&apikey={1}", tyshxydm, bsmyx);
             string urlstr = HttpGet(apiUrl, postDataStr);
 

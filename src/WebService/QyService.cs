@@ -59,7 +59,7 @@ namespace ZBTools.WebService
                 }
                 catch
                 {
-                    string url = "http://203.0.113.10/QyWebService/ServiceSJ.asmx";
+                    string url = ZBTools.Properties.Settings.Default.ServiceSJUrl;
                     string str = HttpPostWebService(url, "GetJLQyAllInFo", validatecode, assid);
                     return "<xml>" + str + "</xml>";
                 }
@@ -79,7 +79,7 @@ namespace ZBTools.WebService
                 }
                 catch
                 {
-                    string url = "http://203.0.113.10/QyWebService/ServiceKC.asmx";
+                    string url = ZBTools.Properties.Settings.Default.ServiceKCUrl;
                     string str = HttpPostWebService(url, "GetJLQyAllInFo", validatecode, assid);
                     return "<xml>" + str + "</xml>";
                 }
