@@ -28,8 +28,7 @@ namespace SheetPDFCreator
                 Console.Error.WriteLine("清单文件不存在：" + dataFile);
                 return 1;
             }
-            string fontPath = FindCjkFont();
-            BaseFont baseFont = fontPath != null ? BaseFont.CreateFont(fontPath + ",0", BaseFont.IDENTITY_H, BaseFont.EMBEDDED) : BaseFont.CreateFont();
+            BaseFont baseFont = BaseFont.CreateFont("STSong-Light", "UniGB-UCS2-H", BaseFont.NOT_EMBEDDED);
             var font = new iTextSharp.text.Font(baseFont, 11);
             var document = new Document(PageSize.A4);
             using (var stream = new FileStream(get("PDFFileName"), FileMode.Create))
@@ -45,15 +44,6 @@ namespace SheetPDFCreator
                 document.Close();
             }
             return 0;
-        }
-
-        private static string FindCjkFont()
-        {
-            foreach (string path in new[] { "/usr/share/fonts/opentype/noto/NotoSansCJK-Regular.ttc", "/usr/share/fonts/opentype/noto/NotoSerifCJK-Regular.ttc" })
-            {
-                if (File.Exists(path)) return path;
-            }
-            return null;
         }
     }
 }
