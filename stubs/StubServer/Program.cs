@@ -94,7 +94,7 @@ namespace StubServer
                     + "<GetJLQyAllInFoResponse xmlns=\"http://tempuri.org/\"><GetJLQyAllInFoResult>" + SecurityElementEscape(result)
                     + "</GetJLQyAllInFoResult></GetJLQyAllInFoResponse></soap:Body></soap:Envelope>");
             }
-            else if (path.EndsWith(".asmx/GetJLQyAllInFo", StringComparison.OrdinalIgnoreCase))
+            else if (path.Contains(".asmx/") && path.EndsWith("/GetJLQyAllInFo"))
             {
                 var form = HttpUtility.ParseQueryString(body);
                 Reply(context, 200, "text/xml; charset=utf-8", "<?xml version=\"1.0\" encoding=\"utf-8\"?><string xmlns=\"http://tempuri.org/\">"
