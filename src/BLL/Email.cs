@@ -19,15 +19,13 @@ namespace ZBTools.BLL
         /// </summary>
         private static SmtpClient GetSmtpClient(ZBTools.Model.SMTPSettingsModel model)
         {
-            // Credentials is assigned after UseDefaultCredentials, so the account and password
-            // replace the default credentials. Swapping the two assignments would leave the
-            // Windows credentials in place.
+            // The account and password are the credentials; Mono's SmtpClient does not support
+            // UseDefaultCredentials = true, which these credentials replaced anyway.
             SmtpClient client = new SmtpClient()
                                 {
                                     DeliveryMethod = SmtpDeliveryMethod.Network,
                                     Host = model.Host,
                                     Port = model.Port,
-                                    UseDefaultCredentials = true,
                                     Credentials = new System.Net.NetworkCredential(model.Account, model.Password)
                                 };
             return client;

@@ -34,9 +34,13 @@ static long copy_out(const char *value, char *out, int size)
 /* 找到 section 中的 key 时写出其值，否则写出 def；返回写出的字符数 */
 long GetPrivateProfileString(const char *section, const char *key, const char *def, char *out, int size, const char *path)
 {
-    char line[4096];
+    char line[4096], unix_path[4096], *c;
     int in_section = 0;
-    FILE *f = fopen(path, "r");
+    FILE *f;
+    /* Windows 路径的反斜杠换成斜杠 */
+    snprintf(unix_path, sizeof unix_path, "%s", path);
+    for (c = unix_path; *c; c++) if (*c == '\\') *c = '/';
+    f = fopen(unix_path, "r");
     if (!def) def = "";
     if (!f) return copy_out(def, out, size);
     while (fgets(line, sizeof line, f)) {
