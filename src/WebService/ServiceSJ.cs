@@ -1,26 +1,15 @@
-using System.ComponentModel;
 using System.Web.Services;
-using System.Web.Services.Protocols;
 
 namespace ZBTools.SJTB
 {
     /// <summary>
-    /// 诚信库设计服务 ServiceSJ.asmx 的客户端代理（同 Web 引用生成的代理），地址取自设置 ServiceSJUrl。
+    /// 诚信库设计服务 ServiceSJ.asmx 的客户端代理，地址取自设置 ServiceSJUrl。
     /// </summary>
     [WebServiceBinding(Name = "ServiceSJSoap", Namespace = "http://tempuri.org/")]
-    [DesignerCategory("code")]
-    public class ServiceSJ : SoapHttpClientProtocol
+    public class ServiceSJ : ZBTools.WebService.CreditServiceClient
     {
-        public ServiceSJ()
+        public ServiceSJ() : base(global::ZBTools.Properties.Settings.Default.ServiceSJUrl)
         {
-            this.Url = global::ZBTools.Properties.Settings.Default.ServiceSJUrl;
-        }
-
-        [SoapDocumentMethod("http://tempuri.org/GetJLQyAllInFo", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
-        public string GetJLQyAllInFo(string ValidateCode, string SoftName, string AssID, string QianMingPubliceKey)
-        {
-            object[] results = this.Invoke("GetJLQyAllInFo", new object[] { ValidateCode, SoftName, AssID, QianMingPubliceKey });
-            return ((string)(results[0]));
         }
     }
 }
