@@ -94,6 +94,50 @@ namespace ZBTools.Tests
             }
         }
 
+        [Fact]
+        public void GetTBFile_AppendixPerformanceAndCreditTables()
+        {
+            string dir = TestEnv.NewTempDir();
+            var names = Names("投标人是否联合体", "项目经理来源", "投标单位个数", "投标函附录表", "业绩资料表", "获奖情况表", "信誉情况表");
+            var values = Names("0", "主体单位", "1",
+                "[{\"TKName\":\"工期\",\"TKNO\":\"1.1\",\"TKContents\":\"90天\"},{\"TKName\":\"质量\",\"TKNO\":\"1.2\",\"TKContents\":\"合格\"}]",
+                "[" + Project("教学楼", "http://127.0.0.1/yj1", true) + "," + Project("医院", "http://127.0.0.1/yj2", true) + "]",
+                "[{\"isSelect\":\"true\",\"AwardGrade\":\"2\",\"AwardName\":\"省优一等奖\",\"hyperlink\":\"http://127.0.0.1/hj\",\"AwardDate\":\"2023-10-01\"}]",
+                "[{\"isSelect\":\"true\",\"AwardName\":\"守信企业\",\"hyperlink\":\"http://127.0.0.1/xy\",\"AwardDate\":\"2024-01-02\"}]");
+
+            string appendix = Create(Path.Combine(dir, "模板", "投标函及投标函附录.docx"), T(4, 5, (r, c) => "表头" + r));
+            YDWord.GetTBFile(appendix, Path.Combine(dir, "附录.doc"), ref names, ref values, false);
+            using (var doc = Open(Path.Combine(dir, "附录.doc")))
+            {
+                Table table = Tables(doc).Single();
+                Assert.Equal(6, table.Elements<TableRow>().Count());
+                Assert.Equal(new[] { "4", "工期", "1.1", "90天" }, Enumerable.Range(0, 4).Select(c => Cell(table, 4, c)));
+                Assert.Equal("5", Cell(table, 5, 0));
+            }
+
+            string performance = Create(Path.Combine(dir, "模板", "业绩资料表.docx"), T(2, 7, (r, c) => r == 0 ? "表头" : ""), P("详表"), T(12, 2, (r, c) => c == 0 ? "项" + r : ""));
+            YDWord.GetTBFile(performance, Path.Combine(dir, "业绩.doc"), ref names, ref values, false);
+            using (var doc = Open(Path.Combine(dir, "业绩.doc")))
+            {
+                List<Table> tables = Tables(doc);
+                Assert.Equal(3, tables.Count);
+                Assert.Equal(new[] { "1", "教学楼", "2", "医院" }, new[] { Cell(tables[0], 1, 0), Cell(tables[0], 1, 1), Cell(tables[0], 2, 0), Cell(tables[0], 2, 1) });
+                Assert.Equal("http://127.0.0.1/yj2", LinkTarget(doc, CellElement(tables[0], 2, 1).Descendants<Hyperlink>().Single()));
+                Assert.Equal(new[] { "教学楼", "医院" }, tables.Skip(1).Select(t => Cell(t, 0, 1)));
+            }
+
+            string credit = Create(Path.Combine(dir, "模板", "信誉资料表.docx"), T(2, 8, (r, c) => r == 0 ? "获奖" : ""), P("信誉"), T(2, 5, (r, c) => r == 0 ? "信誉" : ""));
+            YDWord.GetTBFile(credit, Path.Combine(dir, "信誉.doc"), ref names, ref values, false);
+            using (var doc = Open(Path.Combine(dir, "信誉.doc")))
+            {
+                List<Table> tables = Tables(doc);
+                Assert.Equal(new[] { "1", "省部级", "省优一等奖", "", "", "2023年10月1日" }, Enumerable.Range(0, 6).Select(c => Cell(tables[0], 1, c)));
+                Assert.Equal("http://127.0.0.1/hj", LinkTarget(doc, CellElement(tables[0], 1, 2).Descendants<Hyperlink>().Single()));
+                Assert.Equal(new[] { "1", "守信企业", "", "2024年1月2日" }, Enumerable.Range(0, 4).Select(c => Cell(tables[1], 1, c)));
+                Assert.Equal("http://127.0.0.1/xy", LinkTarget(doc, CellElement(tables[1], 1, 1).Descendants<Hyperlink>().Single()));
+            }
+        }
+
         private static IEnumerable<object> BasicInfoBlocks()
         {
             for (int i = 0; i < 6; i++)

@@ -165,6 +165,12 @@ namespace ZBTools.Tests
             YDWord.GetBZJFile(src, dst, L("招标人名称", "投标保证金"), L("南京市教育局", "2万元"));
             using (var doc = Open(dst))
                 Assert.Equal("致：南京市教育局金额：2万元", Text(doc.MainDocumentPart.Document.Body));
+
+            // Word 97 格式的模板先经 LibreOffice 转换
+            TestEnv.Run("soffice", "--headless -env:UserInstallation=file://" + dir + "/lo --convert-to doc --outdir \"" + Path.Combine(dir, "97") + "\" \"" + src + "\"");
+            YDWord.GetBZJFile(Path.Combine(dir, "97", "保证金.doc"), dst, L("招标人名称", "投标保证金"), L("南京市教育局", "3万元"));
+            using (var doc = Open(dst))
+                Assert.Equal("致：南京市教育局金额：3万元", Text(doc.MainDocumentPart.Document.Body));
         }
 
         [Fact]
