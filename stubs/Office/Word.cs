@@ -5,13 +5,13 @@ using System.IO;
 
 namespace Microsoft.Office.Interop.Word
 {
-    public enum WdExportFormat { wdExportFormatPDF = 17, wdExportFormatXPS = 18 }
-    public enum WdExportOptimizeFor { wdExportOptimizeForPrint = 0, wdExportOptimizeForOnScreen = 1 }
-    public enum WdExportRange { wdExportAllDocument = 0, wdExportSelection = 1, wdExportCurrentPage = 2, wdExportFromTo = 3 }
-    public enum WdExportItem { wdExportDocumentContent = 0, wdExportDocumentWithMarkup = 7 }
-    public enum WdExportCreateBookmarks { wdExportCreateNoBookmarks = 0, wdExportCreateHeadingBookmarks = 1, wdExportCreateWordBookmarks = 2 }
-    public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdSaveChanges = -1, wdPromptToSaveChanges = -2 }
-    public enum WdOriginalFormat { wdWordDocument = 0, wdOriginalDocumentFormat = 1, wdPromptUser = 2 }
+    public enum WdExportFormat { wdExportFormatPDF = 17 }
+    public enum WdExportOptimizeFor { wdExportOptimizeForPrint = 0 }
+    public enum WdExportRange { wdExportAllDocument = 0 }
+    public enum WdExportItem { wdExportDocumentWithMarkup = 7 }
+    public enum WdExportCreateBookmarks { wdExportCreateWordBookmarks = 2 }
+    public enum WdSaveOptions { wdDoNotSaveChanges = 0 }
+    public enum WdOriginalFormat { wdOriginalDocumentFormat = 1 }
 
     public interface Application
     {

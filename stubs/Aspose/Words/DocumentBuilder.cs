@@ -26,7 +26,6 @@ namespace Aspose.Words
 
     public enum BreakType
     {
-        ParagraphBreak = 0,
         PageBreak = 1,
     }
 
@@ -236,27 +235,18 @@ namespace Aspose.Words
 
         public void InsertHyperlink(string displayText, string urlOrBookmark, bool isBookmark)
         {
-            var link = new W.Hyperlink { History = true };
-            if (isBookmark)
-            {
-                link.Anchor = urlOrBookmark;
-            }
-            else
-            {
-                Uri uri;
-                if (!Uri.TryCreate(urlOrBookmark, UriKind.Absolute, out uri)) uri = new Uri(urlOrBookmark, UriKind.Relative);
-                link.Id = Document.Package.MainDocumentPart.AddHyperlinkRelationship(uri, true).Id;
-            }
+            Uri uri;
+            if (!Uri.TryCreate(urlOrBookmark, UriKind.Absolute, out uri)) uri = new Uri(urlOrBookmark, UriKind.Relative);
+            var link = new W.Hyperlink { History = true, Id = Document.Package.MainDocumentPart.AddHyperlinkRelationship(uri, true).Id };
             link.AppendChild(NewRun(displayText, Font.ToRunProperties(null)));
             Insert(link);
         }
 
-        /// <summary>插入简单 HTML：文字、&lt;font color&gt;、&lt;b&gt;、&lt;br /&gt;，字体沿用光标处的 run</summary>
+        /// <summary>插入简单 HTML：文字、&lt;font color&gt;、&lt;br /&gt;，字体沿用光标处的 run</summary>
         public void InsertHtml(string html)
         {
             W.RunProperties baseProperties = (_before as W.Run)?.RunProperties;
             var colors = new System.Collections.Generic.Stack<string>();
-            bool bold = false;
             foreach (Match token in Regex.Matches(html, "<[^>]*>|[^<]+"))
             {
                 string value = token.Value;
@@ -265,7 +255,6 @@ namespace Aspose.Words
                 {
                     var rPr = baseProperties != null ? (W.RunProperties)baseProperties.CloneNode(true) : new W.RunProperties();
                     if (colors.Count > 0) rPr.Color = new W.Color { Val = colors.Peek() };
-                    if (bold) rPr.Bold = new W.Bold();
                     Insert(NewRun(System.Net.WebUtility.HtmlDecode(value), rPr));
                     continue;
                 }
@@ -274,10 +263,6 @@ namespace Aspose.Words
                 {
                     case "br":
                         Insert(new W.Run(new W.Break()));
-                        break;
-                    case "b":
-                    case "strong":
-                        bold = !closing;
                         break;
                     case "font":
                         if (closing)
@@ -296,8 +281,7 @@ namespace Aspose.Words
 
         public void InsertBreak(BreakType breakType)
         {
-            if (breakType == BreakType.PageBreak) Insert(new W.Run(new W.Break { Type = W.BreakValues.Page }));
-            else Writeln("");
+            Insert(new W.Run(new W.Break { Type = W.BreakValues.Page }));
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Aspose.Words
                     Match m = pattern.Match(TextOf(para), start);
                     if (!m.Success || m.Length == 0) break;
                     W.Run matchRun = SplitAt(para, m.Index);
-                    var args = new ReplacingArgs(new Run(_doc, matchRun), m);
+                    var args = new ReplacingArgs(new Run(_doc, matchRun));
                     ReplaceAction action = handler.Replacing(args);
                     count++;
                     if (action == ReplaceAction.Stop) return count;
@@ -170,16 +170,13 @@ namespace Aspose.Words.Replacing
 
     public class ReplacingArgs
     {
-        internal ReplacingArgs(Node matchNode, Match match)
+        internal ReplacingArgs(Node matchNode)
         {
             MatchNode = matchNode;
-            Match = match;
         }
 
         /// <summary>匹配开始处的 run</summary>
         public Node MatchNode { get; private set; }
-
-        public Match Match { get; private set; }
 
         public string Replacement { get; set; }
     }
