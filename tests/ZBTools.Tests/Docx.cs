@@ -19,8 +19,8 @@ namespace ZBTools.Tests
         /// <summary>rows 行 cols 列的表格，单元格文字为 cell(行,列)</summary>
         public static Table T(int rows, int cols, System.Func<int, int, string> cell = null)
         {
-            var table = new Table(new TableProperties(new TableBorders(new TopBorder { Val = BorderValues.Single }, new BottomBorder { Val = BorderValues.Single },
-                new LeftBorder { Val = BorderValues.Single }, new RightBorder { Val = BorderValues.Single },
+            var table = new Table(new TableProperties(new TableBorders(new TopBorder { Val = BorderValues.Single }, new LeftBorder { Val = BorderValues.Single },
+                new BottomBorder { Val = BorderValues.Single }, new RightBorder { Val = BorderValues.Single },
                 new InsideHorizontalBorder { Val = BorderValues.Single }, new InsideVerticalBorder { Val = BorderValues.Single })));
             table.AppendChild(new TableGrid(Enumerable.Range(0, cols).Select(i => new GridColumn { Width = "2000" })));
             for (int r = 0; r < rows; r++)
