@@ -80,7 +80,7 @@ namespace ZBTools.Tests
             }
             finally
             {
-                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\Windows", false);
+                using (RegistryKey k = Registry.LocalMachine.CreateSubKey(key)) k.DeleteValue("ConsentPromptBehaviorAdmin", false);
             }
         }
 
