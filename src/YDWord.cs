@@ -1368,7 +1368,7 @@ namespace ZBTools
                         strLHTId = "{联合体正在设计和新承接的项目情况表" + strLHTId + "}";
                     }
 
-                    if (strLHTId != "")
+                    if (strLHTId.StartsWith("{"))
                     {
                         string json2 = dicData[strLHTId];
 

@@ -12,6 +12,8 @@ namespace Aspose.Pdf
         public Document(string filename)
         {
             PdfReader reader = new PdfReader(File.ReadAllBytes(filename));
+            // 书签跳到命名目标的，换成所指的页，书签才能随页复制
+            reader.ConsolidateNamedDestinations();
             Pages = new PageCollection();
             for (int i = 1; i <= reader.NumberOfPages; i++)
             {

@@ -1,5 +1,5 @@
 // 替身：Microsoft.Office.Interop.Word。没有 Word，这里只有 PDFHelper.Office2007WordToPdf 用到的成员：
-// 打开文档并用 LibreOffice 导出为 PDF。
+// 打开文档并用 LibreOffice 导出为 PDF，wdExportCreateWordBookmarks 时 Word 书签成为 PDF 书签。
 using System;
 using System.IO;
 
@@ -71,7 +71,18 @@ namespace Microsoft.Office.Interop.Word
             WdExportCreateBookmarks CreateBookmarks, bool DocStructureTags, bool BitmapMissingFonts, bool UseISO19005_1, ref object FixedFormatExtClassPtr)
         {
             if (ExportFormat != WdExportFormat.wdExportFormatPDF) throw new NotSupportedException(ExportFormat.ToString());
-            ZBTools.Stubs.LibreOffice.Convert(_path, Path.GetExtension(_path), "pdf", OutputFileName);
+            string docx = Path.GetTempFileName() + ".docx";
+            try
+            {
+                byte[] head = File.ReadAllBytes(_path);
+                if (head.Length > 1 && head[0] == 'P' && head[1] == 'K') File.Copy(_path, docx);
+                else ZBTools.Stubs.LibreOffice.Convert(_path, Path.GetExtension(_path), "docx", docx);
+                ZBTools.Stubs.LibreOffice.WordToPdf(docx, OutputFileName, CreateBookmarks == WdExportCreateBookmarks.wdExportCreateWordBookmarks ? 1 : 0);
+            }
+            finally
+            {
+                File.Delete(docx);
+            }
         }
 
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)

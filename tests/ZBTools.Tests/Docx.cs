@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
 using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace ZBTools.Tests
@@ -44,9 +45,13 @@ namespace ZBTools.Tests
             return path;
         }
 
+        /// <summary>打开保存的文档：它须通过 OpenXmlValidator 校验，每个单元格都有段落或表格</summary>
         public static WordprocessingDocument Open(string path)
         {
-            return WordprocessingDocument.Open(new MemoryStream(File.ReadAllBytes(path)), false);
+            var doc = WordprocessingDocument.Open(new MemoryStream(File.ReadAllBytes(path)), false);
+            Xunit.Assert.Empty(new OpenXmlValidator().Validate(doc).Select(e => e.Path?.XPath + " " + e.Description));
+            Xunit.Assert.DoesNotContain(doc.MainDocumentPart.Document.Body.Descendants<TableCell>(), c => !c.Elements<Paragraph>().Any() && !c.Elements<Table>().Any());
+            return doc;
         }
 
         public static string Text(OpenXmlElement e)

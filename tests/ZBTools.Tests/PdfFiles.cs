@@ -28,6 +28,25 @@ namespace ZBTools.Tests
             return path;
         }
 
+        /// <summary>每个标题一页，书签经命名目标跳到该页</summary>
+        public static string CreateWithNamedOutline(string path, params string[] titles)
+        {
+            var document = new Document(PageSize.A4);
+            using (var fs = new FileStream(path, FileMode.Create))
+            {
+                PdfWriter writer = PdfWriter.GetInstance(document, fs);
+                document.Open();
+                for (int i = 0; i < titles.Length; i++)
+                {
+                    if (i > 0) document.NewPage();
+                    document.Add(new Paragraph(new Chunk("Page" + (i + 1)).SetLocalDestination("dest" + i)));
+                    new PdfOutline(writer.DirectContent.RootOutline, PdfAction.GotoLocalPage("dest" + i, false), titles[i]);
+                }
+                document.Close();
+            }
+            return path;
+        }
+
         /// <summary>用替身锁的签名证书在 PDF 上追加一个签章</summary>
         public static void Sign(string path, string keyDir)
         {

@@ -47,6 +47,15 @@ namespace ZBTools.Tests
         }
 
         [Fact]
+        public void CombinePDF_KeepsBookmarksThatJumpToNamedDestinations()
+        {
+            string dir = TestEnv.NewTempDir();
+            string p1 = PdfFiles.CreateWithNamedOutline(Path.Combine(dir, "招标.pdf"), "投标须知", "评标办法");
+            PDFHelper.CombinePDF(p1, PdfFiles.Create(Path.Combine(dir, "2.pdf"), "B", 1), "附件");
+            Assert.Equal(new[] { "投标须知→1", "评标办法→2", "附件→3" }, PdfFiles.Bookmarks(p1));
+        }
+
+        [Fact]
         public void AddPdfOutline_FirstPageReplacesOldBookmarks()
         {
             string pdf = PdfFiles.Create(Path.Combine(TestEnv.NewTempDir(), "a.pdf"), "A", 3);

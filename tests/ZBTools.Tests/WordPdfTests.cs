@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Wordprocessing;
 using Microsoft.Win32;
 using Xunit;
 using static ZBTools.Tests.Docx;
@@ -37,6 +38,29 @@ namespace ZBTools.Tests
             File.Copy(word, Path.Combine(dir, "initPDFChange.doc"));
             Assert.True(YDWord.InitAsposePDFChange(dir));
             Assert.True(File.Exists(Path.Combine(dir, "initPDFChange.pdf")));
+        }
+
+        private static Paragraph Marked(string name, int id, string text)
+        {
+            Paragraph p = P(text);
+            p.PrependChild(new BookmarkStart { Name = name, Id = id.ToString() });
+            p.AppendChild(new BookmarkEnd { Id = id.ToString() });
+            return p;
+        }
+
+        [Fact]
+        public void MSWord2PDFAndOffice2007WordToPdf_WordBookmarksBecomeOutlineEntries()
+        {
+            string dir = TestEnv.NewTempDir();
+            string word = Create(Path.Combine(dir, "投标函.docx"), Marked("投标函正文", 1, "投标函"), new Paragraph(new Run(new Break { Type = BreakValues.Page })),
+                Marked("Appendix_B", 2, "附录"));
+            string pdf = Path.Combine(dir, "投标函.pdf");
+            Assert.True(PDFHelper.MSWord2PDF(word, pdf));
+            Assert.Equal(new[] { "投标函正文→1", "Appendix_B→2" }, PdfFiles.Bookmarks(pdf));
+
+            File.Delete(pdf);
+            Assert.True(PDFHelper.Office2007WordToPdf(word, pdf));
+            Assert.Equal(new[] { "投标函正文→1", "Appendix_B→2" }, PdfFiles.Bookmarks(pdf));
         }
 
         [Fact]

@@ -138,6 +138,24 @@ namespace ZBTools.Tests
             }
         }
 
+        [Fact]
+        public void GetTBFile_PerformanceTablesForThreeUnitConsortium()
+        {
+            string dir = TestEnv.NewTempDir();
+            var names = Names("投标人是否联合体", "项目经理来源", "投标单位个数", "业绩资料表");
+            var values = Names("1", "主体单位", "3", "[" + Project("教学楼", "http://127.0.0.1/yj1", true) + "," + Project("医院", "http://127.0.0.1/yj2", true) + "]");
+            string src = Create(Path.Combine(dir, "模板", "业绩资料表.docx"), T(2, 7, (r, c) => r == 0 ? "表头" : ""), P("详表"), T(12, 2, (r, c) => c == 0 ? "项" + r : ""));
+            string dst = Path.Combine(dir, "业绩.doc");
+            Assert.Empty(TestEnv.CloseMessageBoxes(() => YDWord.GetTBFile(src, dst, ref names, ref values, false)));
+            using (var doc = Open(dst))
+            {
+                List<Table> tables = Tables(doc);
+                Assert.Equal(3, tables.Count);
+                Assert.Equal(new[] { "教学楼", "医院" }, tables.Skip(1).Select(t => Cell(t, 0, 1)));
+                Assert.Single(doc.MainDocumentPart.Document.Body.Descendants<Break>(), b => b.Type != null && b.Type.Value == BreakValues.Page);
+            }
+        }
+
         private static IEnumerable<object> BasicInfoBlocks()
         {
             for (int i = 0; i < 6; i++)

@@ -1,5 +1,5 @@
 // 替身：Aspose.Words.Document。打开 .docx（Word 97 的 .doc 先经 LibreOffice 转为 .docx），
-// 保存为 OOXML（.doc、.docx 同样），保存为 .pdf 或带 PdfSaveOptions 时经 LibreOffice 转换。
+// 保存为 OOXML（.doc、.docx 同样），保存为 .pdf 或带 PdfSaveOptions 时经 LibreOffice 转换（书签按 OutlineOptions 成为 PDF 书签）。
 using System;
 using System.IO;
 using System.Linq;
@@ -81,6 +81,12 @@ namespace Aspose.Words
                 Save(fileName, new Saving.PdfSaveOptions());
                 return;
             }
+            // 每个单元格至少要有一个段落（ECMA-376 w:tc），否则 Word 打不开
+            foreach (W.TableCell cell in Element.Descendants<W.TableCell>())
+            {
+                if (!cell.ChildElements.Any(e => e is W.Paragraph || e is W.Table || e is W.SdtBlock))
+                    cell.AppendChild(new W.Paragraph());
+            }
             Package.MainDocumentPart.Document.Save();
             using (FileStream fs = File.Create(fileName))
             using (Package.Clone(fs))
@@ -94,7 +100,7 @@ namespace Aspose.Words
             try
             {
                 Save(docx);
-                ZBTools.Stubs.LibreOffice.Convert(docx, ".docx", "pdf", fileName);
+                ZBTools.Stubs.LibreOffice.WordToPdf(docx, fileName, saveOptions.OutlineOptions.DefaultBookmarksOutlineLevel);
             }
             finally
             {
