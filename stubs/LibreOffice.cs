@@ -49,6 +49,23 @@ namespace ZBTools.Stubs
             }
         }
 
+        /// <summary>Word 文档的 .docx 内容：.docx 原样读出，Word 97 的 .doc 先经 LibreOffice 转为 .docx</summary>
+        public static byte[] ReadDocx(string fileName)
+        {
+            byte[] bytes = File.ReadAllBytes(fileName);
+            if (bytes.Length >= 2 && bytes[0] == 'P' && bytes[1] == 'K') return bytes;
+            string docx = Path.GetTempFileName();
+            try
+            {
+                Convert(fileName, ".doc", "docx", docx);
+                return File.ReadAllBytes(docx);
+            }
+            finally
+            {
+                File.Delete(docx);
+            }
+        }
+
         /// <summary>
         /// Word 文档（.docx）转为 PDF。outlineLevel 为 1 及以上时，文档的每个书签（“_”开头的隐藏书签除外）成为该级的
         /// PDF 书签，以书签名为题，指向书签所在页：LibreOffice 把书签导出为命名目标，iTextSharp 按页插入书签。

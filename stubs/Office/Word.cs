@@ -71,12 +71,10 @@ namespace Microsoft.Office.Interop.Word
             WdExportCreateBookmarks CreateBookmarks, bool DocStructureTags, bool BitmapMissingFonts, bool UseISO19005_1, ref object FixedFormatExtClassPtr)
         {
             if (ExportFormat != WdExportFormat.wdExportFormatPDF) throw new NotSupportedException(ExportFormat.ToString());
-            string docx = Path.GetTempFileName() + ".docx";
+            string docx = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".docx");
             try
             {
-                byte[] head = File.ReadAllBytes(_path);
-                if (head.Length > 1 && head[0] == 'P' && head[1] == 'K') File.Copy(_path, docx);
-                else ZBTools.Stubs.LibreOffice.Convert(_path, Path.GetExtension(_path), "docx", docx);
+                File.WriteAllBytes(docx, ZBTools.Stubs.LibreOffice.ReadDocx(_path));
                 ZBTools.Stubs.LibreOffice.WordToPdf(docx, OutputFileName, CreateBookmarks == WdExportCreateBookmarks.wdExportCreateWordBookmarks ? 1 : 0);
             }
             finally

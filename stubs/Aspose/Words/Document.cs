@@ -15,20 +15,7 @@ namespace Aspose.Words
 
         public Document(string fileName) : base(null, null)
         {
-            byte[] bytes = File.ReadAllBytes(fileName);
-            if (bytes.Length < 2 || bytes[0] != 'P' || bytes[1] != 'K')
-            {
-                string docx = Path.GetTempFileName();
-                try
-                {
-                    ZBTools.Stubs.LibreOffice.Convert(fileName, ".doc", "docx", docx);
-                    bytes = File.ReadAllBytes(docx);
-                }
-                finally
-                {
-                    File.Delete(docx);
-                }
-            }
+            byte[] bytes = ZBTools.Stubs.LibreOffice.ReadDocx(fileName);
             _stream = new MemoryStream();
             _stream.Write(bytes, 0, bytes.Length);
             Package = WordprocessingDocument.Open(_stream, true);
