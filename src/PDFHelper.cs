@@ -226,18 +226,18 @@ namespace ZBTools
                     //创建图片文件流 
                     iTextSharp.text.Image gif = iTextSharp.text.Image.GetInstance(fs);
 
-                    // Scaling happens only when the image is taller than 817 or wider than 570
-                    // points. ScaleToFit keeps the aspect ratio, so 1000 x 500 becomes 570 x 285.
-                    // Smaller images keep their native size.
-                    if (gif.Height > PageSize.A4.Height - 25)
+                    // Scaling happens only when the image is taller than 792 or wider than 545
+                    // points, the area inside the margins. ScaleToFit keeps the aspect ratio, so
+                    // 1000 x 500 becomes 545 x 272.5. Smaller images keep their native size.
+                    if (gif.Height > PageSize.A4.Height - 50)
                     {
 
-                        gif.ScaleToFit(PageSize.A4.Width - 25, PageSize.A4.Height - 25);
+                        gif.ScaleToFit(PageSize.A4.Width - 50, PageSize.A4.Height - 50);
                     }
-                    else if (gif.Width > PageSize.A4.Width - 25)
+                    else if (gif.Width > PageSize.A4.Width - 50)
                     {
 
-                        gif.ScaleToFit(PageSize.A4.Width - 25, PageSize.A4.Height - 25);
+                        gif.ScaleToFit(PageSize.A4.Width - 50, PageSize.A4.Height - 50);
                     }
 
                     gif.Alignment = Element.ALIGN_MIDDLE;
@@ -264,7 +264,8 @@ namespace ZBTools
                 if (subKey != null)
                 {
                     string wordPath = subKey.GetValue("Path").ToString();
-                    if (File.Exists(wordPath + "Excel.exe"))
+                    subKey.Close();
+                    if (File.Exists(wordPath + "WINWORD.EXE"))
                     {
                         flag = true;
                         break;
@@ -391,10 +392,11 @@ namespace ZBTools
             catch (Exception ex)
             {
                 // The original error reaches the user only through this box. The exception thrown
-                // afterwards carries just pdfPath1 as its message.
+                // afterwards carries just pdfPath1 as its message. A failed merge into pdfPath1
+                // leaves that file in place.
                 string strMsg = "合并pdf文件出错：" + ex.Message;
                 MessageBox.Show(strMsg);
-                File.Delete(savePath);
+                if (savePath != pdfPath1) File.Delete(savePath);
                 throw new Exception(pdfPath1);
             }
         }

@@ -2036,6 +2036,7 @@ namespace ZBTools
             {
                 builder.Font.Underline = Underline.Single;
                 builder.InsertHyperlink(cellText, cellUrl, false);
+                builder.Font.Underline = Underline.None;
             }
             else
             {
@@ -2077,6 +2078,7 @@ namespace ZBTools
             {
                 builder.Font.Underline = Underline.Single;
                 builder.InsertHyperlink(cellText, cellUrl, false);
+                builder.Font.Underline = Underline.None;
             }
             else
             {
@@ -2116,6 +2118,7 @@ namespace ZBTools
             {
                 builder.Font.Underline = Underline.Single;
                 builder.InsertHyperlink(cellText, cellUrl, false);
+                builder.Font.Underline = Underline.None;
             }
             else
             {
@@ -2521,16 +2524,16 @@ namespace ZBTools
         {
             /// <summary>
             /// Inserts the HTML-encoded value in red at the match, then replaces the matched text
-            /// with nothing. Line breaks are not converted here. m_ReplaceValue is overwritten with
-            /// its encoded form.
+            /// with nothing. Line breaks are not converted here. m_ReplaceValue stays as set, so
+            /// every match gets the same value.
             /// </summary>
             ReplaceAction IReplacingCallback.Replacing(ReplacingArgs e)
             {
                 DocumentBuilder builder = new DocumentBuilder((Document)e.MatchNode.Document);
                 builder.MoveTo(e.MatchNode);
 
-                m_ReplaceValue = HttpUtility.HtmlEncode(m_ReplaceValue);
-                builder.InsertHtml(string.Format("<font color='red'>{0}</font>", m_ReplaceValue));
+                string strHtml = HttpUtility.HtmlEncode(m_ReplaceValue);
+                builder.InsertHtml(string.Format("<font color='red'>{0}</font>", strHtml));
                 e.Replacement = "";
                 return ReplaceAction.Replace;
             }
@@ -2543,21 +2546,20 @@ namespace ZBTools
         {
             /// <summary>
             /// Encodes first and turns line breaks into "&lt;br /&gt;" afterwards, so the break
-            /// tags are not escaped themselves. The inserted text is blue. The value is cleared
-            /// once used, so it has to be set again before each Replace call.
+            /// tags are not escaped themselves. The inserted text is blue. m_ReplaceValue stays as
+            /// set, so every match gets the same value.
             /// </summary>
             ReplaceAction IReplacingCallback.Replacing(ReplacingArgs e)
             {
                 DocumentBuilder builder = new DocumentBuilder((Document)e.MatchNode.Document);
                 builder.MoveTo(e.MatchNode);
 
-                m_ReplaceValue = HttpUtility.HtmlEncode(m_ReplaceValue);
-                m_ReplaceValue = m_ReplaceValue.Replace("\r\n", "<br />");
-                m_ReplaceValue = m_ReplaceValue.Replace("\n", "<br />");
-                m_ReplaceValue = m_ReplaceValue.Replace("&#xA;", "<br />");
-                builder.InsertHtml(string.Format("<font color='blue'>{0}</font>", m_ReplaceValue));
+                string strHtml = HttpUtility.HtmlEncode(m_ReplaceValue);
+                strHtml = strHtml.Replace("\r\n", "<br />");
+                strHtml = strHtml.Replace("\n", "<br />");
+                strHtml = strHtml.Replace("&#xA;", "<br />");
+                builder.InsertHtml(string.Format("<font color='blue'>{0}</font>", strHtml));
                 e.Replacement = "";
-                m_ReplaceValue = "";
                 return ReplaceAction.Replace;
             }
         }

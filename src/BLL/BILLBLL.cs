@@ -39,9 +39,8 @@ namespace ZBTools.BLL
             }
             catch (Exception ex)
             {
-                // Every exception from the generator lands here with the same missing-files
-                // message and a false result, so callers cannot tell one failure from another.
-                MessageBox.Show("缺少生成清单PDF的相关文件！");
+                // Every exception from the generator lands here; the message shows its cause.
+                MessageBox.Show("生成清单PDF出错：" + ex.Message);
                 return false;
             }
         }
@@ -71,7 +70,7 @@ namespace ZBTools.BLL
             }
             catch (Exception ex)
             {
-                MessageBox.Show("缺少生成清单PDF的相关文件！");
+                MessageBox.Show("生成清单PDF出错：" + ex.Message);
                 return false;
             }
         }
@@ -101,7 +100,7 @@ namespace ZBTools.BLL
             }
             catch (Exception ex)
             {
-                MessageBox.Show("缺少生成清单PDF的相关文件！");
+                MessageBox.Show("生成清单PDF出错：" + ex.Message);
                 return false;
             }
         }

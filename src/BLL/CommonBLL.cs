@@ -329,7 +329,7 @@ namespace ZBTools.BLL
             try
             {
                 // "-y" answers every prompt with yes, so existing files are overwritten. The
-                // method returns true whenever the source exists; the 7z exit code is not read.
+                // method returns false when 7z cannot start or exits with an error.
                 string parameter = string.Format(" x \"{0}\" -o\"{1}\" -y", srcFile, sourceDir);
                 start.FileName = fileUrl;
                 start.Arguments = parameter;
@@ -339,10 +339,12 @@ namespace ZBTools.BLL
                 filp.StartInfo = start;
                 filp.Start();
                 filp.WaitForExit();
+                if (filp.ExitCode != 0) return false;
 
             }
             catch (System.Exception )
             {  
+                return false;
             }
             finally
             { 
@@ -420,7 +422,7 @@ namespace ZBTools.BLL
                     //过滤.和..
                     if (dir.CompareTo(".") == 0 ||
                         dir.CompareTo("..") == 0 ||
-                        0 == dir.CompareTo(".svn"))
+                        0 == Path.GetFileName(dir).CompareTo(".svn"))
                         continue;
                     string[] strFilesSub = GetFiles(dir);
                     if (dir.Length > 0) aFiles.AddRange(strFilesSub);
@@ -538,7 +540,7 @@ namespace ZBTools.BLL
                 // Sums are compared with a tolerance of 0.000001, so {"0.1","0.2"} equals "0.3"
                 // even though the double sum is not exact. Empty entries are ignored, and a value
                 // that cannot be converted makes the result false.
-                bool isequal = Math.Abs(dblSum - compareVal) < 0.000001;
+                bool isequal = istryParseSuccess && Math.Abs(dblSum - compareVal) < 0.000001;
                 return isequal;
             }
             catch
@@ -608,7 +610,7 @@ namespace ZBTools.BLL
                 {
                     return false;
                 }
-                else if (staticVerison.IndexOf(verison) == 0)
+                else if (staticVerison == verison)
                 {
                     return true;
                 }
@@ -689,10 +691,12 @@ namespace ZBTools.BLL
                 filp.StartInfo = start;
                 filp.Start();
                 filp.WaitForExit();
+                if (filp.ExitCode != 0) return false;
 
             }
             catch (System.Exception )
             {  
+                return false;
             }
             finally
             {            

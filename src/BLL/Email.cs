@@ -72,8 +72,12 @@ namespace ZBTools.BLL
                 SmtpClient mailClient = GetSmtpClient(model);
                 MailMessage[] mailMsgs = GetMailMessages(model.Account, MailsTo, Mailtitle, MailBody);
                 // Messages go out one by one. If a later send fails, earlier recipients already
-                // have theirs, yet the method returns false.
+                // have theirs, yet the method returns false. Each message and its attachments are
+                // disposed after its send, which closes the attachment files (Mono's
+                // MailMessage.Dispose leaves the attachments open).
                 foreach (MailMessage msg in mailMsgs)
+                using (msg)
+                using (msg.Attachments)
                 {
                     //增加附件
                     if (!string.IsNullOrEmpty(attachmentPath))
@@ -178,10 +182,10 @@ namespace ZBTools.BLL
                         attachment.Position = 0;
                         Attachment attach = new System.Net.Mail.Attachment(attachment, attachmentName);
                         msg.Attachments.Add(attach);
-
-                        //发送内容
-                        mailClient.Send(msg);
                     }
+
+                    //发送内容
+                    mailClient.Send(msg);
 
                 }
 

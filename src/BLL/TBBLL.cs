@@ -881,10 +881,10 @@ namespace ZBTools.BLL
                 XmlDataDocument xmlDoc = new XmlDataDocument();
                 xmlDoc.Load(xmlPath);
                 XmlNode root = xmlDoc.DocumentElement;
-                XmlNode node = root.SelectSingleNode("ITEM[@ProjectPath='" + projectPath + "' and @LastTime='" + createTime + "']");
+                XmlNode node = root.SelectSingleNode("ITEM[@ProjectPath=\"" + projectPath + "\" and @LastTime='" + createTime + "']");
                 if (node==null)
                 {
-                    node = root.SelectSingleNode("ITEM[@ProjectPath='" + projectPath.Replace("\\", "\\\\") + "' and @LastTime='" + createTime + "']");
+                    node = root.SelectSingleNode("ITEM[@ProjectPath=\"" + projectPath.Replace("\\", "\\\\") + "\" and @LastTime='" + createTime + "']");
                 }
                 if (node != null)
                 {
@@ -942,11 +942,11 @@ namespace ZBTools.BLL
 
                 string projectPath = model.ProjectPath;
 
-                XmlNode node = root.SelectSingleNode("ITEM[@ProjectPath='" + projectPath + "']");
+                XmlNode node = root.SelectSingleNode("ITEM[@ProjectPath=\"" + projectPath + "\"]");
 
                 if (node == null)
                 {
-                    node = root.SelectSingleNode("ITEM[@ProjectPath='" + projectPath.Replace("\\", "\\\\") + "']");
+                    node = root.SelectSingleNode("ITEM[@ProjectPath=\"" + projectPath.Replace("\\", "\\\\") + "\"]");
                 }
                 if (node != null)
                 {
@@ -1108,7 +1108,7 @@ namespace ZBTools.BLL
                     case "联合体开户银行3":
                     case "联合体开户银行4":
                     case "联合体开户银行5":
-                        values[i] = qyNode.SelectSingleNode("BaoZhengJinBank").InnerText;
+                        if (qyNode.SelectSingleNode("BaoZhengJinBank") != null) values[i] = qyNode.SelectSingleNode("BaoZhengJinBank").InnerText;
                         break;
                     case "银行账号":
                     case "联合体银行账号":
@@ -1116,7 +1116,7 @@ namespace ZBTools.BLL
                     case "联合体银行账号3":
                     case "联合体银行账号4":
                     case "联合体银行账号5":
-                        values[i] = qyNode.SelectSingleNode("BaoZhengJinCount").InnerText;
+                        if (qyNode.SelectSingleNode("BaoZhengJinCount") != null) values[i] = qyNode.SelectSingleNode("BaoZhengJinCount").InnerText;
                         break;
                     case "投标人Guid":
                     case "联合体投标人Guid":
@@ -1124,7 +1124,7 @@ namespace ZBTools.BLL
                     case "联合体投标人Guid3":
                     case "联合体投标人Guid4":
                     case "联合体投标人Guid5":
-                        values[i] = qyNode.SelectSingleNode("DanWeiGuid").InnerText;
+                        if (qyNode.SelectSingleNode("DanWeiGuid") != null) values[i] = qyNode.SelectSingleNode("DanWeiGuid").InnerText;
                         break;
                     default:
                         values[i] = "";
@@ -1594,6 +1594,7 @@ namespace ZBTools.BLL
                     var oldJsonType = new List<string>();
                     var oldJsonValue = new List<string>();
                     bool isSel = GetIsSelect(itemName, node, oldValueNodeList, ref oldJsonType, ref oldJsonValue, out XmlNode oldJsonNode);
+                    oldJsonValue = oldJsonValue.ConvertAll(System.Web.HttpUtility.JavaScriptStringEncode);
 
                     string suggestion = "";
                     string remark = "";
@@ -2960,6 +2961,7 @@ namespace ZBTools.BLL
             catch (Exception ex)
             {
                 MessageBox.Show("获取投标文件Cryptograph出错：" + ex.Message);
+                fs.Close();
                 return;
             }
             finally
@@ -4124,6 +4126,7 @@ namespace ZBTools.BLL
                         continue;
                     }
 
+                    if (node2.Attributes["pdf"] == null) continue;
                     var pdfName = node2.Attributes["pdf"].Value;
                     //3.2资格审查其他资料带三证时替换为正确的pdf
                     pdfName = CommonBLL.getKcPDF(pdfName, templateName);

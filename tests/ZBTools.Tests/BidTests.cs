@@ -19,6 +19,7 @@ namespace ZBTools.Tests
   <item name=""4．投标保证金"" pdf=""BiaoShu\投标保证金.pdf"" up=""1"" signpdf=""0"" />
   <item name=""5．设计费用清单"" pdf=""BiaoShu\设计费用清单.pdf"" signpdf=""1"" signpdfcount=""1"" />
   <item name=""7．设计方案"" pdf=""BiaoShu\设计方案.pdf"" signpdf=""0"" />
+  <item name=""6．资格审查资料"" url="""" />
   <item name=""4．联合体协议书（如有）"" pdf=""BiaoShu\联合体协议书.pdf"" up=""1"" signpdf=""1"" signpdfcount=""1"" />
   <item name=""定标材料"" pdf=""BiaoShu\定标材料.pdf"" up=""1"" signpdf=""0"" />
 </filetree></yide>";

@@ -55,7 +55,7 @@ namespace ZBTools.Tests
                 Assert.False(CommonBLL.IsOcxVersionEqual("2.3"));
                 Directory.CreateDirectory(Path.Combine(windir, "System32"));
                 File.WriteAllText(Path.Combine(windir, "System32", "NjEptFileVersion.ini"), "[Other]\r\nOcxVersion=9.9\r\n[ServerSetting]\r\n; 版本\r\nOcxVersion = 2.3.1.5\r\n");
-                Assert.True(CommonBLL.IsOcxVersionEqual("2.3.1"));
+                Assert.True(CommonBLL.IsOcxVersionEqual("2.3.1.5"));
                 Assert.False(CommonBLL.IsOcxVersionEqual("9.9"));
                 File.WriteAllText(Path.Combine(windir, "System32", "NjEptFileVersion.ini"), "[ServerSetting]\r\nOther=1\r\n");
                 Assert.False(CommonBLL.IsOcxVersionEqual(""));
@@ -106,6 +106,7 @@ namespace ZBTools.Tests
                     Assert.Contains("name=a.txt", raw.Replace("\"", ""));
                     Assert.Contains("name=b.txt", raw.Replace("\"", ""));
                 }
+                Assert.False(FileBLL.IsFileInUse(Path.Combine(dir, "a.txt")));
 
                 smtp.Messages.Clear();
                 Assert.True(Email.SendMail(Model(smtp), "three@zbtools.test；four@zbtools.test", "标书", "正文", new byte[] { 1, 2, 3 }, "投标文件.pdf", out error), error);
@@ -117,6 +118,11 @@ namespace ZBTools.Tests
                 Assert.True(Email.SendMail(Model(smtp), "five@zbtools.test", "标书", "正文", stream, "stream.txt", out error), error);
                 Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("流附件")), smtp.Messages.Single().Value);
                 Assert.Throws<ObjectDisposedException>(() => stream.Position = 0);
+
+                // 没有附件流时照样发给每个收件人
+                smtp.Messages.Clear();
+                Assert.True(Email.SendMail(Model(smtp), "six@zbtools.test;seven@zbtools.test", "标书", "正文", (MemoryStream)null, "stream.txt", out error), error);
+                Assert.Equal(new[] { "six@zbtools.test", "seven@zbtools.test" }, smtp.Messages.Select(m => m.Key));
             }
         }
 

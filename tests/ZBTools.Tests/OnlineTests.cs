@@ -107,7 +107,7 @@ namespace ZBTools.Tests
             string[] old = new string[names.Length];
             for (int i = 0; i < old.Length; i++) old[i] = "";
             old[1] = "[{\"ZiZhiCode\":\"ZZ-001\",\"isSelect\":\"true\",\"ZhengshuNo\":\"自填证书号\"}]";
-            old[4] = "[{\"RowGuid\":\"YJ-002\",\"isSelect\":\"true\",\"remark\":\"旧备注\",\"hetongPrice\":\"88\"},{\"RowGuid\":\"YJ-001\",\"isSelect\":\"\"}]";
+            old[4] = "[{\"RowGuid\":\"YJ-002\",\"isSelect\":\"true\",\"remark\":\"旧\\\"备注\\\\\\n\",\"hetongPrice\":\"88\"},{\"RowGuid\":\"YJ-001\",\"isSelect\":\"\"}]";
             old[5] = "[{\"RowGuid\":\"RY-002\",\"isSelect\":\"true\",\"selIndex\":\"0\",\"PrjRenzhi\":\"结构\"},"
                 + "{\"RowGuid\":\"RY-001\",\"isSelect\":\"true\",\"selIndex\":\"1\",\"isZongjian\":\"true\",\"ZJZhiYeInFo\":{\"ZhengNO\":\"ZY-001\",\"FaZhengDate\":\"2010-01-01\",\"isSelect\":\"true\"}}]";
             string[] values = bll.GetCertUnitValues(names, xml, old, CommonBLL.KeyType.电子营业执照, 0);
@@ -120,7 +120,7 @@ namespace ZBTools.Tests
             Assert.Equal(2, JArray.Parse(values[2]).Count);
             Assert.Equal("http://203.0.113.10/ZiLiaoWebService/ShowZiLiao.aspx?C7=702", (string)JArray.Parse(values[3]).Single()["hyperlink"]);
             JArray projects = JArray.Parse(values[4]);
-            Assert.Equal(new[] { "|", "true|旧备注" }, projects.Select(p => p["isSelect"] + "|" + p["remark"]));
+            Assert.Equal(new[] { "|", "true|旧\"备注\\\n" }, projects.Select(p => p["isSelect"] + "|" + p["remark"]));
             Assert.Equal("88", (string)projects[1]["hetongPrice"]);
 
             // 总监与人员按原先的选择顺序排在前面

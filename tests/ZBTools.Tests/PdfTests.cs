@@ -44,6 +44,10 @@ namespace ZBTools.Tests
             Assert.Equal(p1, error.Message);
             Assert.Contains(boxes, b => b.Contains("合并pdf文件出错"));
             Assert.False(File.Exists(saved));
+
+            // 保存到第一个文件的合并出错时，第一个文件不动
+            TestEnv.CloseMessageBoxes(() => Record.Exception(() => PDFHelper.CombinePDF(p1, Path.Combine(dir, "没有.pdf"), "x")));
+            Assert.Equal(6, PdfFiles.Pages(p1));
         }
 
         [Fact]
@@ -124,7 +128,7 @@ namespace ZBTools.Tests
 
         [Theory]
         [InlineData("jpg", 100, 50, "100 0 0 50")]
-        [InlineData("png", 2000, 1000, "570 0 0 285")]
+        [InlineData("png", 2000, 1000, "545 0 0 272.5")]
         public void Jpg2PDF_PlacesImageScaledToPage(string format, int width, int height, string matrix)
         {
             string dir = TestEnv.NewTempDir();

@@ -117,6 +117,22 @@ namespace ZBTools.Tests
             Assert.Equal("内容", File.ReadAllText(Path.Combine(dst, "下级", "说明.txt")));
             Assert.False(CommonBLL.unZipFileBy7Z(zip + ".none", dst));
             Assert.False(CommonBLL.zipDirBy7Z(src + "-none", zip, 5));
+
+            // 7z 运行失败（不是压缩包）或启动不了（程序不在）时返回 false
+            string broken = Path.Combine(TestEnv.NewTempDir(), "坏.zip");
+            File.WriteAllText(broken, "不是压缩包");
+            Assert.False(CommonBLL.unZipFileBy7Z(broken, dst));
+            string exe = Path.Combine(FileBLL.GetRootPath(), "7z.exe");
+            File.Move(exe, exe + ".bak");
+            try
+            {
+                Assert.False(CommonBLL.zipDirBy7Z(src, zip, 5));
+                Assert.False(CommonBLL.unZipFileBy7Z(zip, dst));
+            }
+            finally
+            {
+                File.Move(exe + ".bak", exe);
+            }
         }
     }
 }

@@ -73,7 +73,7 @@ namespace ZBTools.Tests
             {
                 using (RegistryKey install = Registry.LocalMachine.CreateSubKey(key)) install.SetValue("Path", dir + "/");
                 Assert.False(PDFHelper.validUpOffice2003());
-                File.WriteAllText(Path.Combine(dir, "Excel.exe"), "");
+                File.WriteAllText(Path.Combine(dir, "WINWORD.EXE"), "");
                 Assert.True(PDFHelper.validUpOffice2003());
 
                 string word = Create(Path.Combine(dir, "大文件.docx"), P("大文件正文"));

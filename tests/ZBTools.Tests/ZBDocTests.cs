@@ -23,7 +23,7 @@ namespace ZBTools.Tests
         {
             Create(Path.Combine(dir, "第四章合同范本.doc"), P("合同：{项目名称}"), P("支付方式"),
                 T(1, 1, (r, c) => "合同表"), T(2, 4, (r, c) => r == 0 ? "次数" : "最后一行"));
-            return Create(Path.Combine(dir, "招标文件.docx"), P("项目名称：{项目名称}"), P("截止时间：{投标截止时间}"), P("描述：{踏勘现场描述}"),
+            return Create(Path.Combine(dir, "招标文件.docx"), P("项目名称：{项目名称}"), P("截止时间：{投标截止时间}"), P("描述：{踏勘现场描述}"), P("再述：{踏勘现场描述}"),
                 T(1, 3, (r, c) => "补充表头"), T(rows, 4, (r, c) => r + "-" + c), P("[CONTRACTCONTENTREPLACE]"), P("完"));
         }
 
@@ -60,6 +60,7 @@ namespace ZBTools.Tests
                 Paragraph desc = doc.MainDocumentPart.Document.Body.Elements<Paragraph>().First(p => Text(p).StartsWith("描述："));
                 Assert.Equal("描述：第一行第二行", Text(desc));
                 Assert.Single(desc.Descendants<Break>());
+                Assert.Contains("再述：第一行第二行", text);
 
                 List<Table> tables = Tables(doc);
                 Table plus = tables[0];
