@@ -1920,9 +1920,9 @@ namespace ZBTools.BLL
             //2、取得投标单位上传附件的信息（主体和联合体）
             AddBiaoshuElement(xmlDoc, root, arrName, arrValue, model, handle, jldgFiles, axPDF);
             //3、取得投标信息
-            AetTBInfoElement(xmlDoc, root, arrName, arrValue);
+            AddTBInfoElement(xmlDoc, root, arrName, arrValue);
             //4、取得投标信息明细
-            AetTBExtInfoElement(xmlDoc, root, arrName, arrValue);
+            AddTBExtInfoElement(xmlDoc, root, arrName, arrValue);
             var xmlPath = model.TempDir + "\\TB.xml";
             if (File.Exists(xmlPath))
             {
@@ -2141,8 +2141,8 @@ namespace ZBTools.BLL
                     if (GetSingleNodeText(node, "isSelect") != "true")
                         continue;
 
-                    string ztype = "";
-                    string zType = "";
+                    string zlmc = "";
+                    string zllx = "";
                     string attachName = "";
                     string nameGuid = GetSingleNodeText(node, "RowGuid");
 
@@ -2153,8 +2153,8 @@ namespace ZBTools.BLL
                     switch (tbNetFileKey)
                     {
                         case "总监人员表":
-                            ztype = "项目负责人";
-                            zType = "A1";
+                            zlmc = "项目负责人";
+                            zllx = "A1";
                             attachName = GetSingleNodeText(node, "ZJName");
                             childNodes = node.SelectNodes("ZJAttach");
                             break;
@@ -2164,8 +2164,8 @@ namespace ZBTools.BLL
                         case "联合体监理人员表3":
                         case "联合体监理人员表4":
                         case "联合体监理人员表5":
-                            ztype = "项目人员";
-                            zType = "A2";
+                            zlmc = "项目人员";
+                            zllx = "A2";
                             attachName = GetSingleNodeText(node, "ZJName");
                             childNodes = node.SelectNodes("ZJAttach");
                             break;
@@ -2175,8 +2175,8 @@ namespace ZBTools.BLL
                         case "联合体近年完成的类似项目情况表3":
                         case "联合体近年完成的类似项目情况表4":
                         case "联合体近年完成的类似项目情况表5":
-                            ztype = "业绩信息";
-                            zType = "A3";
+                            zlmc = "业绩信息";
+                            zllx = "A3";
                             attachName = GetSingleNodeText(node, "BiaoDuanName");
                             childNodes = node.SelectNodes("QyYeJiAttach");
                             break;
@@ -2186,15 +2186,15 @@ namespace ZBTools.BLL
                         case "联合体正在设计和新承接的项目情况表3":
                         case "联合体正在设计和新承接的项目情况表4":
                         case "联合体正在设计和新承接的项目情况表5":
-                            ztype = "业绩信息";
-                            zType = "A3";
+                            zlmc = "业绩信息";
+                            zllx = "A3";
                             attachName = GetSingleNodeText(node, "BiaoDuanName");
                             childNodes = node.SelectNodes("QyYeJiAttach");
                             break;
                     }
                     xh++;
-                    tbFileNode.SetAttribute("ZLMC", ztype);
-                    tbFileNode.SetAttribute("ZLLX", zType);
+                    tbFileNode.SetAttribute("ZLMC", zlmc);
+                    tbFileNode.SetAttribute("ZLLX", zllx);
                     tbFileNode.SetAttribute("Name", attachName);
                     tbFileNode.SetAttribute("NameGuid", nameGuid);
                     getTBNetFileMX(pDoc, tbFileNode, childNodes);
@@ -2450,7 +2450,7 @@ namespace ZBTools.BLL
 
         }
 
-        public void AetTBInfoElement(XmlDocument pDoc, XmlElement parentElement, ArrayList arrName, ArrayList arrValue)
+        public void AddTBInfoElement(XmlDocument pDoc, XmlElement parentElement, ArrayList arrName, ArrayList arrValue)
         {
             XmlElement tbInfoNode = null;
 
@@ -2563,7 +2563,7 @@ namespace ZBTools.BLL
             parentElement.AppendChild(tbInfoNode);
         }
 
-        public void AetTBExtInfoElement(XmlDocument pDoc, XmlElement parentElement, ArrayList arrName, ArrayList arrValue)
+        public void AddTBExtInfoElement(XmlDocument pDoc, XmlElement parentElement, ArrayList arrName, ArrayList arrValue)
         {
             // 招标方式 资格审查方式
             XmlElement tbInfoNode = pDoc.CreateElement("", "TBExtInfo", "");
@@ -2798,10 +2798,9 @@ namespace ZBTools.BLL
             }
 
             //获得投标人加密证书
-            CryptoAgent int_tbencryptsc;
-            int_tbencryptsc = int_tbencryptsc = UsbKeyBLL.GetEnCryptSC(handle);
-            var tbEncryptCertContent = UsbKeyBLL.GetEnCryptCertContent(int_tbencryptsc);
-            string DEHashHex = int_tbencryptsc.CalculateFileHash(filePath);
+            CryptoAgent tbencryptsc = UsbKeyBLL.GetEnCryptSC(handle);
+            var tbEncryptCertContent = UsbKeyBLL.GetEnCryptCertContent(tbencryptsc);
+            string DEHashHex = tbencryptsc.CalculateFileHash(filePath);
             string encryptFileName = Path.Combine(projectDir, Path.GetFileName(filePath) + ".enc");
             if (File.Exists(encryptFileName))
             {
@@ -2814,7 +2813,7 @@ namespace ZBTools.BLL
                 File.Delete(decryptFileName);
             }
             //间接调用接口，减少占用的内存
-            var strRet = int_tbencryptsc.SymEncryptFile(filePath, DEHashHex, "3DES", encryptFileName, decryptFileName);
+            var strRet = tbencryptsc.SymEncryptFile(filePath, DEHashHex, "3DES", encryptFileName, decryptFileName);
             //返回格式: 工程文件Hash | 工程文件Ehash | 加密文件Ehash | 解密文件Ehash
             string[] eHashArr = strRet.Split('|');
             if (eHashArr.Length != 4)
@@ -2822,11 +2821,11 @@ namespace ZBTools.BLL
                 throw new Exception("一次加密文件失败，请重新加密！");
             }
             //生成的密钥与对称密钥的散列是否相同
-            var v_eq1 = int_tbencryptsc.CalculateDataHash(eHashArr[0]) == eHashArr[1];
+            var v_eq1 = tbencryptsc.CalculateDataHash(eHashArr[0]) == eHashArr[1];
             //加密前后的文件散列值是否相同
-            var v_eq2 = int_tbencryptsc.CalculateFileHash(encryptFileName) == eHashArr[2];
+            var v_eq2 = tbencryptsc.CalculateFileHash(encryptFileName) == eHashArr[2];
             //解密前后的文件散列值是否相同
-            var v_eq3 = int_tbencryptsc.CalculateFileHash(decryptFileName) == eHashArr[3] && DEHashHex == eHashArr[3];
+            var v_eq3 = tbencryptsc.CalculateFileHash(decryptFileName) == eHashArr[3] && DEHashHex == eHashArr[3];
             if (v_eq1 == false || v_eq2 == false || v_eq3 == false)
             {
                 throw new Exception("加密文件Hash验证失败，请重新加密！");
@@ -2834,7 +2833,7 @@ namespace ZBTools.BLL
             File.Delete(decryptFileName);
 
             strDE = strRet;
-            string v_PKBase64 = int_tbencryptsc.EncryptMsgCMSEnvelope(strRet, "3DES");
+            string v_PKBase64 = tbencryptsc.EncryptMsgCMSEnvelope(strRet, "3DES");
             return v_PKBase64;
         }
 
@@ -2851,9 +2850,9 @@ namespace ZBTools.BLL
             // 1.本地验证投标文件的合法性
             GC.Collect();
             //投标人加密证书
-            CryptoAgent int_tbencryptsc = UsbKeyBLL.GetEnCryptSC(handle);
+            CryptoAgent tbencryptsc = UsbKeyBLL.GetEnCryptSC(handle);
             string strTbEcertPublicKey = XmlHelper.GetValueByXmlTextReader(filePath, "TBREncryptPublicKey");
-            if (UsbKeyBLL.GetEnCryptCertContent(int_tbencryptsc) != strTbEcertPublicKey)
+            if (UsbKeyBLL.GetEnCryptCertContent(tbencryptsc) != strTbEcertPublicKey)
             {
                 MessageBox.Show("校验投标人加密公钥失败！");
                 return false;
@@ -2863,8 +2862,8 @@ namespace ZBTools.BLL
             string v_PK = "";
             try
             {
-                CryptoAgent int_tbencryptscp = UsbKeyBLL.GetEnCryptSC(handle);
-                v_PK = int_tbencryptscp.DecryptMsgCMSEnvelope(XmlHelper.GetValueByXmlTextReader(filePath, "DigitalEnvelope"));
+                CryptoAgent tbencryptscp = UsbKeyBLL.GetEnCryptSC(handle);
+                v_PK = tbencryptscp.DecryptMsgCMSEnvelope(XmlHelper.GetValueByXmlTextReader(filePath, "DigitalEnvelope"));
                 if (v_PK != strDE)
                 {
                     MessageBox.Show("校验对称密钥失败！");
@@ -2893,7 +2892,7 @@ namespace ZBTools.BLL
             try
             {
                 //返回true并不表示解密成功，解密后不一定有文件
-                ret = int_tbencryptsc.SymDecryptFile(binStrPath, "3DES", strDE, decryptFileName);
+                ret = tbencryptsc.SymDecryptFile(binStrPath, "3DES", strDE, decryptFileName);
             }
             catch (Exception ex)
             {
@@ -2905,8 +2904,8 @@ namespace ZBTools.BLL
                 MessageBox.Show("校验解密后的投标文件格式失败！");
                 return false;
             }
-            if (int_tbencryptsc.CalculateFileHash(tbzipFileName) !=
-                int_tbencryptsc.CalculateFileHash(decryptFileName))
+            if (tbencryptsc.CalculateFileHash(tbzipFileName) !=
+                tbencryptsc.CalculateFileHash(decryptFileName))
             {
                 MessageBox.Show("校验解密后的投标文件Hash值失败！");
                 return false;
@@ -3219,23 +3218,23 @@ namespace ZBTools.BLL
             valueArr.Add(v_PFmethods);
 
             //模板类型：勘察、设计、检测
-            string tempmeplATE = zbRoot.Attributes["UseZBTempName"].Value;
+            string zbTempName = zbRoot.Attributes["UseZBTempName"].Value;
             nameArr.Add("招标文件类型");
-            valueArr.Add(tempmeplATE);
+            valueArr.Add(zbTempName);
             string strType = "未知";
             //判定技术标的类型
             string strJsbType = "未知";
-            if (tempmeplATE.IndexOf("设计") == 0)
+            if (zbTempName.IndexOf("设计") == 0)
             {
                 strType = "设计";
                 strJsbType = "设计方案";
             }
-            else if (tempmeplATE.IndexOf("勘察") == 0)
+            else if (zbTempName.IndexOf("勘察") == 0)
             {
                 strType = "勘察";
                 strJsbType = "勘察纲要";
             }
-            else if (tempmeplATE.IndexOf("检测") == 0)
+            else if (zbTempName.IndexOf("检测") == 0)
             {
                 strType = "检测";
                 strJsbType = "检测纲要";
@@ -3595,8 +3594,8 @@ namespace ZBTools.BLL
             xmldoc1.Load(tempZBFile);
             XmlNode root = xmldoc1.DocumentElement;
             //标段编号
-            string strBdbh = CommonBLL.GetValue(nameArr, valueArr, "标段名称");
-            string strBdmc = CommonBLL.GetValue(nameArr, valueArr, "标段编号");
+            string strBdmc = CommonBLL.GetValue(nameArr, valueArr, "标段名称");
+            string strBdbh = CommonBLL.GetValue(nameArr, valueArr, "标段编号");
             //获取招标文件Guid
             XmlNode node = root.SelectSingleNode("DYGuid");
             string zbGuid = node.InnerText;
