@@ -70,12 +70,12 @@ namespace ZBTools
 
             if (WebMain.ReadyState != WebBrowserReadyState.Complete) return;
             g_htmlDoc = this.WebMain.Document;
-            HtmlElement testWebCallCS = g_htmlDoc.All["ACAD_Btn"];
-            if (testWebCallCS != null)
+            HtmlElement acadBtn = g_htmlDoc.All["ACAD_Btn"];
+            if (acadBtn != null)
             {
-                g_WebBtnClose = testWebCallCS;
-                testWebCallCS.Click += new HtmlElementEventHandler(HtmlBtnClose_Click);
-                testWebCallCS.SetAttribute("value", "ACAD_Btn_Catch");
+                g_WebBtnClose = acadBtn;
+                acadBtn.Click += new HtmlElementEventHandler(HtmlBtnClose_Click);
+                acadBtn.SetAttribute("value", "ACAD_Btn_Catch");
                 g_Text_AcadCmd = g_htmlDoc.All["ACAD_Cmd"];
                 g_Text_AcadTxt = g_htmlDoc.All["ACAD_Txt"];
                 

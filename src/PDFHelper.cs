@@ -224,24 +224,24 @@ namespace ZBTools
                 using (FileStream fs = new FileStream(jpgfile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     //创建图片文件流 
-                    iTextSharp.text.Image gif = iTextSharp.text.Image.GetInstance(fs);
+                    iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(fs);
 
                     // Scaling happens only when the image is taller than 792 or wider than 545
                     // points, the area inside the margins. ScaleToFit keeps the aspect ratio, so
                     // 1000 x 500 becomes 545 x 272.5. Smaller images keep their native size.
-                    if (gif.Height > PageSize.A4.Height - 50)
+                    if (image.Height > PageSize.A4.Height - 50)
                     {
 
-                        gif.ScaleToFit(PageSize.A4.Width - 50, PageSize.A4.Height - 50);
+                        image.ScaleToFit(PageSize.A4.Width - 50, PageSize.A4.Height - 50);
                     }
-                    else if (gif.Width > PageSize.A4.Width - 50)
+                    else if (image.Width > PageSize.A4.Width - 50)
                     {
 
-                        gif.ScaleToFit(PageSize.A4.Width - 50, PageSize.A4.Height - 50);
+                        image.ScaleToFit(PageSize.A4.Width - 50, PageSize.A4.Height - 50);
                     }
 
-                    gif.Alignment = Element.ALIGN_MIDDLE;
-                    document.Add(gif);
+                    image.Alignment = Element.ALIGN_MIDDLE;
+                    document.Add(image);
                 }
                 // Close writes out the finished PDF, so it has to run before the using block
                 // disposes the output stream.

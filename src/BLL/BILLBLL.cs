@@ -17,14 +17,14 @@ namespace ZBTools.BLL
         {
             // The flag becomes true when either required file is missing. The method then returns
             // false without showing any message.
-            bool bFilesIsExsit = false;
+            bool bFileMissing = false;
             if (!File.Exists(strBillPath))
-                bFilesIsExsit = true;
+                bFileMissing = true;
 
             if (!File.Exists(strTotalDescriptionPath))
-                bFilesIsExsit = true;
+                bFileMissing = true;
 
-            if (bFilesIsExsit)
+            if (bFileMissing)
                 return false;
 
             // The config is newline-separated key=value text. {0} is the output PDF, {1} the bill,
@@ -52,11 +52,11 @@ namespace ZBTools.BLL
         /// <param name="strDestPDFPath">pdf生成路径</param>
         public Boolean GenTBBillPDF(string strBillPath, string strDestPDFPath)
         {
-            bool bFilesIsExsit = false;
+            bool bFileMissing = false;
             if (!File.Exists(strBillPath))
-                bFilesIsExsit = true;
+                bFileMissing = true;
 
-            if (bFilesIsExsit)
+            if (bFileMissing)
                 return false;
 
             // This uses the same layout as the tender config, but with its own Creator and table
@@ -82,11 +82,11 @@ namespace ZBTools.BLL
         /// <param name="strDestPDFPath">pdf生成路径</param>
         public Boolean GenKZJBillPDF(string strBillPath, string strDestPDFPath)
         {
-            bool bFilesIsExsit = false;
+            bool bFileMissing = false;
             if (!File.Exists(strBillPath))
-                bFilesIsExsit = true;
+                bFileMissing = true;
 
-            if (bFilesIsExsit)
+            if (bFileMissing)
                 return false;
 
             // Only the output and bill paths are filled in, with the ceiling-price Creator and

@@ -319,7 +319,7 @@ namespace ZBTools.BLL
             Directory.CreateDirectory(strDest);
           
             ProcessStartInfo start   =   new ProcessStartInfo(); 
-            Process filp = new Process();
+            Process process = new Process();
 
 
             string sourceDir = strDest;
@@ -336,10 +336,10 @@ namespace ZBTools.BLL
                 start.WindowStyle = ProcessWindowStyle.Hidden;
                 start.WorkingDirectory = sourceDir;
 
-                filp.StartInfo = start;
-                filp.Start();
-                filp.WaitForExit();
-                if (filp.ExitCode != 0) return false;
+                process.StartInfo = start;
+                process.Start();
+                process.WaitForExit();
+                if (process.ExitCode != 0) return false;
 
             }
             catch (System.Exception )
@@ -348,8 +348,8 @@ namespace ZBTools.BLL
             }
             finally
             { 
-                filp.Dispose(); 
-                filp.Close();
+                process.Dispose(); 
+                process.Close();
             }  
               
             return true;          
@@ -671,7 +671,7 @@ namespace ZBTools.BLL
 
 
             ProcessStartInfo start = new ProcessStartInfo();
-            Process filp = new Process();
+            Process process = new Process();
 
 
             string sourceDir = srcDir;
@@ -688,10 +688,10 @@ namespace ZBTools.BLL
                 start.WindowStyle = ProcessWindowStyle.Hidden;
                 start.WorkingDirectory = sourceDir;
 
-                filp.StartInfo = start;
-                filp.Start();
-                filp.WaitForExit();
-                if (filp.ExitCode != 0) return false;
+                process.StartInfo = start;
+                process.Start();
+                process.WaitForExit();
+                if (process.ExitCode != 0) return false;
 
             }
             catch (System.Exception )
@@ -701,8 +701,8 @@ namespace ZBTools.BLL
             finally
             {            
                 // 5. 关闭进程资源。
-                filp.Dispose(); 
-                filp.Close();
+                process.Dispose(); 
+                process.Close();
             }
 
             return true;
@@ -807,7 +807,7 @@ namespace ZBTools.BLL
             // bytes encode to exactly 4,194,304 characters. A size that is not a multiple of 3
             // would put '=' in the middle of the output.
             byte[] buffer = new byte[BufferLength];
-            int str = 0;
+            int readLength = 0;
 
             // The caller owns fsTbFile and keeps it open. This method only appends the Cryptograph
             // element to it.
@@ -815,11 +815,11 @@ namespace ZBTools.BLL
 
             string enstr;
 
-            while ((str = fsRead.Read(buffer, 0, buffer.Length)) > 0)
+            while ((readLength = fsRead.Read(buffer, 0, buffer.Length)) > 0)
             {
                 GC.Collect();
 
-                enstr = Convert.ToBase64String(buffer, 0, str);
+                enstr = Convert.ToBase64String(buffer, 0, readLength);
 
                 swE.Write(enstr);
                 swE.Flush();

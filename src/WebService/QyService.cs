@@ -68,9 +68,9 @@ namespace ZBTools.WebService
             {
                 try
                 {
-                    ZBTools.KCTB.ServiceKC sj = new ZBTools.KCTB.ServiceKC();
+                    ZBTools.KCTB.ServiceKC kc = new ZBTools.KCTB.ServiceKC();
 
-                    string strInfo = sj.GetJLQyAllInFo(validatecode, softName, assid, key);
+                    string strInfo = kc.GetJLQyAllInFo(validatecode, softName, assid, key);
                     if (!strInfo.Contains("<"))
                     {
                         return strInfo;
