@@ -27,7 +27,6 @@ namespace ZBTools
         /// Path of the source template's contract file; set by GetZBDocFile/GetDYDocFile and read
         /// only inside InsertDocumentAtReplaceHandler.
         /// </summary>
-        private static string m_PBXZPath = string.Empty;
         private static string m_ContractPath = string.Empty;
         /// <summary>
         /// Carries the replacement value into the two HTML callbacks, which cannot take arguments.
@@ -1159,7 +1158,7 @@ namespace ZBTools
                                 }
                                 //质量管理体系
                                 curTable.Rows[7].Cells[1].RemoveAllChildren();
-                                AddTableCellText(builder, 0, 7, 1, GetZizhiLevelContents1(dicData.ContainsKey("{质量管理体系证书表}") ? dicData["{质量管理体系证书表}"] : ""), "", ParagraphAlignment.Left, false);
+                                AddTableCellText(builder, 0, 7, 1, GetZizhiTypeLevelContents(dicData.ContainsKey("{质量管理体系证书表}") ? dicData["{质量管理体系证书表}"] : ""), "", ParagraphAlignment.Left, false);
 
                                 if (!isLingtigong)
                                 {
@@ -1239,8 +1238,8 @@ namespace ZBTools
                                             }
                                             curTable.Rows[7].Cells[1].RemoveAllChildren();
                                             //质量管理体系
-                                            string contexts1 = "联合体质量管理体系证书表" + strTemp;
-                                            AddTableCellText(builder, nIndex, 7, 1, GetZizhiLevelContents1(dicData.ContainsKey("{"+contexts1+"}") ? dicData["{"+contexts1+"}"] : ""), "", ParagraphAlignment.Left, false);
+                                            string zlglTableName = "联合体质量管理体系证书表" + strTemp;
+                                            AddTableCellText(builder, nIndex, 7, 1, GetZizhiTypeLevelContents(dicData.ContainsKey("{"+zlglTableName+"}") ? dicData["{"+zlglTableName+"}"] : ""), "", ParagraphAlignment.Left, false);
 
                                             if (!isLingtigong)
                                             {
@@ -1302,8 +1301,8 @@ namespace ZBTools
                             // The key, braces included, is used as a regular expression. Braces
                             // around non-numeric text match literally, but any other regex
                             // metacharacter in a name would be read as pattern syntax.
-                            Regex regAuthor = new Regex(key);
-                            doc.Range.Replace(regAuthor, dicData[key]);
+                            Regex regKey = new Regex(key);
+                            doc.Range.Replace(regKey, dicData[key]);
                         }
                     }
                     catch (System.Exception ex)
@@ -1954,7 +1953,7 @@ namespace ZBTools
                 // Adds up the selected items' "JinE" values and skips any that are empty or fail
                 // to parse. The total goes to column 1 of the row after the last item, in "0.##"
                 // format: 1200.5 and 300 give "1500.5".
-                double strTotal = 0;
+                double dblTotal = 0;
                 //处理die不能修改变量的情况
                 foreach (XmlNode xx in lsXmlNode)
                 {
@@ -1963,11 +1962,11 @@ namespace ZBTools
                     double dbJinE;
                     if (strJinE != "" && double.TryParse(strJinE, out dbJinE))
                     {
-                        strTotal += dbJinE;
+                        dblTotal += dbJinE;
                     }
                 }
                 nRowIndex++;
-                AddTableCellText(builder, tableIndex, nRowIndex, 1, strTotal.ToString("0.##"), "", ParagraphAlignment.Left, false);
+                AddTableCellText(builder, tableIndex, nRowIndex, 1, dblTotal.ToString("0.##"), "", ParagraphAlignment.Left, false);
             }
 
             return nRowIndex;
@@ -2218,7 +2217,7 @@ namespace ZBTools
             }
             return text;
         }
-        private static string GetZizhiLevelContents1(string json)
+        private static string GetZizhiTypeLevelContents(string json)
         {
             string text = "";
             if (string.IsNullOrEmpty(json)) json = "[]";
