@@ -1307,7 +1307,6 @@ namespace ZBTools
                     }
                     catch (System.Exception ex)
                     {
-                        string str_Sp = ex.ToString();
                         MessageBox.Show("转换Word出错！" + ex.Message);
                     }
                 }
@@ -1494,9 +1493,8 @@ namespace ZBTools
             {
                 insertRow = -1;
             }
-            foreach (XmlNode node in lsXmlNode)
+            foreach (XmlNode xnode in lsXmlNode)
             {
-                XmlNode xnode = node;
                 string strHyperLink = "";
                 string strIsSelect = GetSingleNodeText(xnode, "isSelect");
                 if (strIsSelect != null && strIsSelect == "true")
@@ -1789,9 +1787,8 @@ namespace ZBTools
 
             #endregion
 
-            foreach (XmlNode node in lsXmlNode)
+            foreach (XmlNode xnode in lsXmlNode)
             {
-                XmlNode xnode = node;
                 string strIsSelect = GetSingleNodeText(xnode, "isSelect");
                 if (strIsSelect != null && strIsSelect == "true")
                 {
@@ -1954,10 +1951,8 @@ namespace ZBTools
                 // to parse. The total goes to column 1 of the row after the last item, in "0.##"
                 // format: 1200.5 and 300 give "1500.5".
                 double dblTotal = 0;
-                //处理die不能修改变量的情况
-                foreach (XmlNode xx in lsXmlNode)
+                foreach (XmlNode xnode in lsXmlNode)
                 {
-                    XmlNode xnode = xx;
                     string strJinE = GetSingleNodeText(xnode, "JinE");
                     double dbJinE;
                     if (strJinE != "" && double.TryParse(strJinE, out dbJinE))
@@ -2279,9 +2274,8 @@ namespace ZBTools
                         strTemp += "（" + GetSingleNodeText(childNode, "ZhengNO") + "）";
                     }
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    string strTest = ex.Message;
                     continue;
                 }
             }

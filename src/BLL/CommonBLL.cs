@@ -279,7 +279,6 @@ namespace ZBTools.BLL
         {
             if (!File.Exists(srcFile)) return false;
 
-            string strRoot = Path.GetDirectoryName(strDest);//获取目录名
             Directory.CreateDirectory(strDest);
 
             // Entry names are read as GB2312, the same encoding zipFile writes, so Chinese names
@@ -315,7 +314,6 @@ namespace ZBTools.BLL
         {
             if (!File.Exists(srcFile)) return false;
 
-            string strRoot = Path.GetDirectoryName(strDest);//获取目录名
             Directory.CreateDirectory(strDest);
           
             ProcessStartInfo start   =   new ProcessStartInfo(); 
@@ -323,7 +321,6 @@ namespace ZBTools.BLL
 
 
             string sourceDir = strDest;
-            string zipFile = srcFile;
 
             string fileUrl = System.IO.Path.Combine(FileBLL.GetRootPath(), "7z.exe");
             try

@@ -53,7 +53,7 @@ namespace ZBTools.BLL
                 mailMsg.BodyEncoding = System.Text.Encoding.UTF8;
                 // Each "<BR >" becomes a double line break in the HTML body.
                 mailMsg.Body = MailBody.Replace("<BR >", "<BR /><BR />");
-                mailMsg.IsBodyHtml = true; ;
+                mailMsg.IsBodyHtml = true;
 
                 ret.Add(mailMsg);
             }
@@ -143,7 +143,7 @@ namespace ZBTools.BLL
                         }
                         finally
                         {
-                              if (ms != null) ((IDisposable)ms).Dispose();
+                              if (ms != null) ms.Dispose();
                         }
                     }
                     else

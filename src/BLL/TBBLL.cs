@@ -919,7 +919,7 @@ namespace ZBTools.BLL
                 summaryNode.SetAttribute("ProjectName", model.ProjectName);
                 summaryNode.SetAttribute("ProjectPath", model.ProjectPath.Replace("\\", "\\\\"));
                 summaryNode.SetAttribute("LastTime", DateTime.Now.ToString("yyyy年MM月dd日HH:mm:ss"));
-                XmlNode newNode = xmlDoc.DocumentElement.PrependChild(summaryNode);
+                xmlDoc.DocumentElement.PrependChild(summaryNode);
                 xmlDoc.Save(xmlPath);
                 result = true;
             }
@@ -1578,8 +1578,6 @@ namespace ZBTools.BLL
                 }
                 catch (Exception)
                 {
-
-                    string json2 = oldValueJson;
                 }
 
             }
@@ -1596,7 +1594,6 @@ namespace ZBTools.BLL
                     bool isSel = GetIsSelect(itemName, node, oldValueNodeList, ref oldJsonType, ref oldJsonValue, out XmlNode oldJsonNode);
                     oldJsonValue = oldJsonValue.ConvertAll(System.Web.HttpUtility.JavaScriptStringEncode);
 
-                    string suggestion = "";
                     string remark = "";
                     string xiangmuArea = "";  //项目管理部分
                     string fabaorenAddress = "";
@@ -1862,8 +1859,7 @@ namespace ZBTools.BLL
                     zizhiLinkType.Add(type);
                     zizhiLink.Add("");
                 }
-                var type2 = fileType.Substring(0, 2);
-                int typeIndex = zizhiLinkType.IndexOf(type2);
+                int typeIndex = zizhiLinkType.IndexOf(type);
                 if (zizhiLink[typeIndex] != "")
                 {
                     zizhiLink[typeIndex] += ",";
@@ -2079,9 +2075,8 @@ namespace ZBTools.BLL
                     }
                 }
             }
-            foreach (var key in keyList)
+            foreach (var tbNetFileKey in keyList)
             {
-                var tbNetFileKey = key;
                 string jsonStr = "";
                 if (tbNetFileKey == "总监人员表")
                 {
@@ -2233,9 +2228,8 @@ namespace ZBTools.BLL
                     }
                 }
             }
-            foreach (var key in keyList)
+            foreach (var tbNetFileKey in keyList)
             {
-                var tbNetFileKey = key;
                 string jsonStr = CommonBLL.GetValue(arrName, arrValue, tbNetFileKey);
                 var doc = DeserializeTBSelectedRow(jsonStr);
                 XmlNode root = doc.DocumentElement;
@@ -3287,7 +3281,6 @@ namespace ZBTools.BLL
             XmlNodeList jldCtlgNodeList = zbRoot.SelectNodes("BiaoShu/PFMethod/XXPS/TechPS/TechCS");
             if (jldCtlgNodeList != null)
             {
-                string csxh = "";
                 string ctlgValue;
                 foreach (XmlNode node in jldCtlgNodeList)
                 {
@@ -3711,7 +3704,7 @@ namespace ZBTools.BLL
             if (string.IsNullOrEmpty(model.TempDir) || File.Exists(model.TempDir)) return;
             string tempDir = model.TempDir;
             if (Directory.Exists(tempDir)) return;
-            var infoTemp = Directory.CreateDirectory(tempDir);
+            Directory.CreateDirectory(tempDir);
             FileAttributes fa = File.GetAttributes(tempDir);
             File.SetAttributes(tempDir, FileAttributes.Hidden | fa);//隐藏
 
@@ -3893,8 +3886,7 @@ namespace ZBTools.BLL
                                                     , "是否信用承诺,企业信息,错误" };
                 foreach (var itemName in itemNameAry)
                 {
-                    string itemName2 = itemName;
-                    string[] nameAry = itemName2.Split(',');
+                    string[] nameAry = itemName.Split(',');
                     var key = nameAry[0];
                     var url = nameAry[1] + ".html";
                     var msgType = nameAry[2];
@@ -3914,8 +3906,7 @@ namespace ZBTools.BLL
                 string[] itemNameAry = new string[] {"是否信用承诺,企业信息,错误" };
                 foreach (var itemName in itemNameAry)
                 {
-                    string itemName2 = itemName;
-                    string[] nameAry = itemName2.Split(',');
+                    string[] nameAry = itemName.Split(',');
                     var key = nameAry[0];
                     var url = nameAry[1] + ".html";
                     var msgType = nameAry[2];
@@ -3940,8 +3931,7 @@ namespace ZBTools.BLL
                                                 , "正在设计和新承接的项目情况表,正在设计和新承接的项目情况" };
             foreach (var itemName in itemNameAry2)
             {
-                string itemName3 = itemName;
-                string[] nameAry = itemName3.Split(',');
+                string[] nameAry = itemName.Split(',');
                 var key = nameAry[0];
                 var url = nameAry[1];
                 var v = CommonBLL.GetValue(arrNameTotal, arrValueTotal, key);
@@ -4019,8 +4009,7 @@ namespace ZBTools.BLL
                                                 , "联合体监理人员表5,联合体项目总监5,联合体主要人员" };
             foreach (var itemName in itemNameAry3)
             {
-                string itemName3 = itemName;
-                string[] nameAry = itemName3.Split(',');
+                string[] nameAry = itemName.Split(',');
                 var key = nameAry[0];
                 var url = nameAry[1];
                 var msgType = nameAry[2];
@@ -4109,9 +4098,8 @@ namespace ZBTools.BLL
             if (nodeList != null && nodeList.Count > 0)
             {
                 bool is6ZGBG = false;
-                foreach (var node in nodeList)
+                foreach (XmlNode node2 in nodeList)
                 {
-                    XmlNode node2 = (XmlNode)node;
                     if (node2.Attributes["pdf"] != null && node2.Attributes["pdf"].Value == "BiaoShu\\联合体协议书.pdf")
                     {
                         continue;
@@ -4861,7 +4849,7 @@ namespace ZBTools.BLL
             using (StreamReader sr = new StreamReader(hwRep.GetResponseStream()))
             {
                 String respText = sr.ReadToEnd();
-                return respText.ToString();
+                return respText;
 
             }
         }
@@ -4883,7 +4871,7 @@ namespace ZBTools.BLL
                 using (StreamReader reader = new StreamReader(rsp.GetResponseStream()))
                 {
                     String respText = reader.ReadToEnd();
-                    return respText.ToString();
+                    return respText;
                 }
             }
             catch (Exception ex)
