@@ -697,7 +697,7 @@ namespace ZBTools.BLL
             }
             finally
             {            
-                // 5. 关闭进程资源。
+                // 关闭进程资源。
                 process.Dispose(); 
                 process.Close();
             }

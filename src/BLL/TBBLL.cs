@@ -2841,7 +2841,7 @@ namespace ZBTools.BLL
         /// <returns></returns>
         private bool ValidTbFile(string tbzipFileName, string filePath, string projectDir, string strDE, long handle)
         {
-            // 1.本地验证投标文件的合法性
+            // 本地验证投标文件的合法性
             GC.Collect();
             //投标人加密证书
             CryptoAgent tbencryptsc = UsbKeyBLL.GetEnCryptSC(handle);
@@ -4115,7 +4115,7 @@ namespace ZBTools.BLL
 
                     if (node2.Attributes["pdf"] == null) continue;
                     var pdfName = node2.Attributes["pdf"].Value;
-                    //3.2资格审查其他资料带三证时替换为正确的pdf
+                    //资格审查其他资料带三证时替换为正确的pdf
                     pdfName = CommonBLL.getKcPDF(pdfName, templateName);
                     string csFile = Path.Combine(model.TempDir, pdfName);
                     string up = "";
